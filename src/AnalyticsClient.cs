@@ -39,7 +39,7 @@ namespace AppAnalytics
 
         public void DeviceInfo()
         {
-
+            Log("deviceinfo", AnalyticsInfo.VersionInfo.DeviceFamily, AnalyticsInfo.VersionInfo.DeviceFamilyVersion);
         }
 
         public void LogAppSuspending()

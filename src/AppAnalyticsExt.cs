@@ -87,6 +87,11 @@ namespace AppAnalytics
             }
         }
 
+        private static void OnBackPressed(object sender, BackPressedEventArgs args)
+        {
+            analytics.LogCustomAction("backpressed");
+        }
+
         private static void OnSuspending(object sender, Windows.ApplicationModel.SuspendingEventArgs args)
         {
             analytics.LogAppSuspending();
