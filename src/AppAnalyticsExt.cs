@@ -43,7 +43,7 @@ namespace AppAnalytics
                     var dataType = page.DataContext.GetType();
                     // The first property found in the order Data, Item, Entity supplies the
                     // detail. For example, a context with both Item and Entity logs Item.
-                    var dataProperty = dataType.GetProperty("Data") ?? dataType.GetProperty("Item") ?? dataType.GetProperty("Entity");
+                    var dataProperty = dataType.GetProperty("Data") ?? dataType.GetProperty("Item", System.Type.EmptyTypes) ?? dataType.GetProperty("Entity");
                     if (dataProperty != null)
                     {
                         data = dataProperty.GetValue(page.DataContext);

@@ -70,7 +70,7 @@ namespace AppAnalytics.Tests
             AppAnalyticsExt.EnableAnalyticsAsync(application);
             var page = new Page();
             AppAnalyticsExt.EnableAnalytics(page);
-            foreach (var context in new object[] { new { Item = "item", Entity = "e" }, new { Data = 42 }, new { Name = "n" }, null })
+            foreach (var context in new object[] { new { Item = "item", Entity = "e" }, new { Data = 42 }, new System.Collections.ArrayList(), null })
             {
                 page.DataContext = context;
                 page.Loaded(page, new RoutedEventArgs());
