@@ -13,7 +13,7 @@ namespace AppAnalytics
         /// </summary>
         static AnalyticsClient analytics = new AnalyticsClient();
 
-        [DefaultOverloadAttribute]
+        [DefaultOverload]
         public async static void EnableAnalyticsAsync(Windows.UI.Xaml.Application application)
         {
             // Starting the client uploads right away, then every ten minutes, before the app
@@ -24,7 +24,7 @@ namespace AppAnalytics
             application.Resuming += OnResuming;
         }
 
-        public static void EnableAnalytics(Windows.UI.Xaml.Controls.Page page)
+        public static void EnableAnalytics(Page page)
         {
             // Each call adds another pair of handlers to the page.
             page.Loaded += OnPageLoaded;
