@@ -52,7 +52,7 @@ namespace AppAnalytics
                     // Navigation is logged only when the page has a DataContext. The detail is the
                     // value itself if it is a string, otherwise its ToString.
                     if (data != null)
-                        analytics.LogNavigation(page.GetType().Name, (data as string) ?? data.ToString());
+                        analytics.LogNavigation(page.GetType().Name, data.ToString());
                     else
                         analytics.LogNavigation(page.GetType().Name);
 
@@ -64,7 +64,7 @@ namespace AppAnalytics
                         try
                         {
                             var value = prop.GetValue(page.DataContext);
-                            if (value != null && value is string)
+                            if (value is string)
                             {
                                 Debug.WriteLine("{0}: {1}", prop.Name, value);
                             }
